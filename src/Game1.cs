@@ -544,7 +544,7 @@ namespace CutandRun
             #region Main Menu Setup
 
             mainMenu = new menu(Color.White, Color.Red,
-                Content.Load<SpriteFont>(@"fonts\gameFontSmall"));
+                Content.Load<SpriteFont>(@"Fonts\GameFontsmall"));
             mainMenu.addMenuItem("Events",
                 new Vector2(mainMenuX, mainMenuY));
             mainMenu.addMenuItem("Options",
@@ -555,7 +555,7 @@ namespace CutandRun
                 new Vector2(mainMenuX, mainMenuY + mainMenuSpace * 3));
 
             mainMenuTrial = new menu(Color.White, Color.Red,
-                Content.Load<SpriteFont>(@"fonts\gameFontSmall"));
+                Content.Load<SpriteFont>(@"Fonts\GameFontsmall"));
             mainMenuTrial.addMenuItem("Events",
                 new Vector2(mainMenuX, mainMenuY));
             mainMenuTrial.addMenuItem("Options",
@@ -569,7 +569,7 @@ namespace CutandRun
 
 
             optionMenu = new menu(Color.White, Color.Red,
-                Content.Load<SpriteFont>(@"fonts\gameFontSmall"));
+                Content.Load<SpriteFont>(@"Fonts\GameFontsmall"));
             optionMenu.addMenuItem("SFX Volume",
                 new Vector2(optionMenuX, optionMenuY));
             optionMenu.addMenuItem("Music Volume",
@@ -581,7 +581,7 @@ namespace CutandRun
 
 
             raceOptionMenu = new menu(Color.White, Color.Red,
-                Content.Load<SpriteFont>(@"fonts\gameFontSmall"));
+                Content.Load<SpriteFont>(@"Fonts\GameFontsmall"));
             raceOptionMenu.addMenuItem("Race",
                 new Vector2(raceOptionMenuX, raceOptionMenuY));
             raceOptionMenu.addMenuItem("Distance",
@@ -2445,7 +2445,7 @@ namespace CutandRun
             {
                 #region Title Screen
                 case GameState.StateTitleScreen:
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.Draw(titlescreen, viewportRect, Color.White);
                     spriteBatch.End();
 
@@ -2487,7 +2487,7 @@ namespace CutandRun
                 case GameState.StateGamePlaying:
 
                     #region Background Sprites
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.Draw(mBackgroundOne.sprite, mBackgroundOne.position, null, Color.White, mBackgroundOne.rotation,
                         mBackgroundOne.center, 1f, SpriteEffects.None, 1f);
                     spriteBatch.Draw(mBackgroundTwo.sprite, mBackgroundTwo.position, null, Color.White, mBackgroundTwo.rotation,
@@ -2582,7 +2582,7 @@ namespace CutandRun
                     }
                     #endregion
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
 
                     #region Start Sequence Sprites
 
@@ -2769,7 +2769,7 @@ namespace CutandRun
                 #region Game Over
                 case GameState.StateGameOver:
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.Draw(gameoverscreen, viewportRect, Color.White);
 
                     //////////////////////////////////////////////////////////////////
@@ -2853,7 +2853,7 @@ namespace CutandRun
                         avatarRendererPodium[3].Draw(customAnimationsPose[0].BoneTransforms, customExpression);
                     }
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.End();
                     break;
                 #endregion
@@ -2861,13 +2861,13 @@ namespace CutandRun
                 #region Option Screen
                 case GameState.StateOptionScreen:
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.Draw(titlescreen, viewportRect, Color.White);
                     spriteBatch.End();
 
                     optionMenu.Draw(spriteBatch);
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.Draw(fireBowl, spriteDestinationRect, spriteSourceRect, Color.White);
 
                     // Volume sliders move 200 px across the 0..1 range.
@@ -2890,7 +2890,7 @@ namespace CutandRun
                 #region Race Option Screen
                 case GameState.StateRaceOptionScreen:
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.Draw(raceoptionscreen, viewportRect, Color.White);
                     // The distance slider spans 457 px: 100m sits at x 530 and 1500m at 987.
                     spriteBatch.Draw(raceoptionslider, new Rectangle(
@@ -2933,7 +2933,7 @@ namespace CutandRun
 
                     raceOptionMenu.Draw(spriteBatch);
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
 
                     if (Guide.IsTrialMode == false)
                     {
@@ -2957,7 +2957,7 @@ namespace CutandRun
 
                 case GameState.StatePlayerJoinScreen:
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.Draw(playerselectbg, viewportRect, Color.White);
                     spriteBatch.End();
 
@@ -2982,7 +2982,7 @@ namespace CutandRun
                     #endregion
 
                     #region Display Screen
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.Draw(playerselectscreen, viewportRect, Color.White);
                     spriteBatch.Draw(playerJoinRandom, viewportRect, Color.White);
 
@@ -3045,10 +3045,10 @@ namespace CutandRun
 
                 #region Press Start screen
                 case GameState.StatePressStartScreen:
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.End();
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.Draw(pressStartScreen1, viewportRect, Color.White);
                     spriteBatch.End();
                     break;
@@ -3057,11 +3057,11 @@ namespace CutandRun
                 #region How to play screen
                 case GameState.StateHowToPlayScreen:
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.Draw(howtoplayscreen, viewportRect, Color.White);
                     spriteBatch.End();
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
 
                     spriteBatch.End();
                     break;
@@ -3069,11 +3069,11 @@ namespace CutandRun
 
                 #region World Record Screen
                 case GameState.StateWorldRecordScreen:
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.Draw(worldRecordScreen, viewportRect, Color.White);
                     spriteBatch.End();
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
 
                     //Y Position, what comes after the prior name and time
                     int listPosY = 155;
@@ -3109,18 +3109,18 @@ namespace CutandRun
 
                 #region Credits screen
                 case GameState.StateCreditsScreen:
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
                     spriteBatch.Draw(creditsScreen, viewportRect, Color.White);
                     spriteBatch.End();
 
-                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    spriteBatch.Begin();
 
                     spriteBatch.End();
                     break;
                 #endregion
             }
             #region Sprite End
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin();
             spriteBatch.End();
 
             #endregion
@@ -3164,11 +3164,9 @@ namespace CutandRun
         /// </summary>
         public void Restore3DDepth()
         {
-            GraphicsDevice.RenderState.DepthBufferEnable = true;
-            GraphicsDevice.RenderState.AlphaBlendEnable = false;
-            GraphicsDevice.RenderState.AlphaTestEnable = false;
-            GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-            GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
+            GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+            GraphicsDevice.BlendState = BlendState.Opaque;
+            GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
         }
         #endregion
 
