@@ -1453,11 +1453,11 @@ namespace CutandRun
                                 countdown = 0;
                                 raceWon = true;
                             }
+                        }
 
-                            if (raceWon)
-                            {
-                                winMessageTimer += (float)gameTime.ElapsedGameTime.TotalSeconds;
-                            }
+                        if (raceWon)
+                        {
+                            winMessageTimer += (float)gameTime.ElapsedGameTime.TotalSeconds;
                         }
 
                         //Game ends if all human players finish, or if timer exceeds 5seconds if
@@ -1469,6 +1469,7 @@ namespace CutandRun
                             if (howManyFinished >= numPlayer && raceWin[i])
                             {
                                 timeoutRace += (float)gameTime.ElapsedGameTime.TotalSeconds;
+                                break;
                             }
                         }
 
@@ -1514,7 +1515,7 @@ namespace CutandRun
                                             // totalraceduration is in milliseconds, the same unit
                                             // as the seeded times, where 10000 means 10 seconds.
                                             gameData.worldRecordTime[(int)(realRaceDist / 100) - 1] = totalraceduration;
-                                            gameData.worldRecordName[(int)(realRaceDist / 100) - 1] = competitorNames[j];
+                                            gameData.worldRecordName[(int)(realRaceDist / 100) - 1] = competitorNames[i];
                                             gameData.worldRecordTimeText[(int)(realRaceDist / 100) - 1] =
                                                 raceMinutes.ToString("0") + ":" + raceduration.ToString("00.000");
                                         }
@@ -1524,7 +1525,7 @@ namespace CutandRun
                                         && isHurdleRace == true)
                                     {
                                         gameData.worldRecordTime[(int)((realRaceDist - 10) / 100) + 14] = totalraceduration;
-                                        gameData.worldRecordName[(int)((realRaceDist - 10) / 100) + 14] = competitorNames[j];
+                                        gameData.worldRecordName[(int)((realRaceDist - 10) / 100) + 14] = competitorNames[i];
                                         gameData.worldRecordTimeText[(int)((realRaceDist - 10) / 100) + 14] =
                                             raceMinutes.ToString("0") + ":" + raceduration.ToString("00.000");
                                     }
@@ -1647,7 +1648,7 @@ namespace CutandRun
                         if (gamePadState[0].Buttons.B == ButtonState.Pressed &&
                                 previousGamePadState[0].Buttons.B == ButtonState.Released)
                         {
-                            if (gameTime.TotalGameTime.Seconds > 1)
+                            if (gameTime.TotalGameTime.TotalSeconds > 1)
                             {
                                 currentState = GameState.StateTitleScreen;
                             }
@@ -2054,7 +2055,7 @@ namespace CutandRun
                         // profile avatar is loaded.
                         if (GamePad.GetState(((PlayerIndex)i)).Buttons.Start == ButtonState.Pressed)
                         {
-                            if (gameTime.TotalGameTime.Seconds > 1)
+                            if (gameTime.TotalGameTime.TotalSeconds > 1)
                             {
                                 LogicalGamer.SetPlayerIndex(LogicalGamerIndex.One, (PlayerIndex)i);
                                 currentState = GameState.StateTitleScreen;
@@ -2097,7 +2098,7 @@ namespace CutandRun
                     if (gamePadState[0].Buttons.A == ButtonState.Pressed &&
                         previousGamePadState[0].Buttons.A == ButtonState.Released)
                     {
-                        if (gameTime.TotalGameTime.Seconds > 1)
+                        if (gameTime.TotalGameTime.TotalSeconds > 1)
                         {
                             currentState = GameState.StateGamePlaying;
                             introMusic.Stop(AudioStopOptions.Immediate);
@@ -2120,7 +2121,7 @@ namespace CutandRun
                     if (gamePadState[0].Buttons.B == ButtonState.Pressed &&
                         previousGamePadState[0].Buttons.B == ButtonState.Released)
                     {
-                        if (gameTime.TotalGameTime.Seconds > 1)
+                        if (gameTime.TotalGameTime.TotalSeconds > 1)
                         {
                             currentState = GameState.StateTitleScreen;
                         }
@@ -2136,7 +2137,7 @@ namespace CutandRun
                     if (gamePadState[0].Buttons.B == ButtonState.Pressed &&
                         previousGamePadState[0].Buttons.B == ButtonState.Released)
                     {
-                        if (gameTime.TotalGameTime.Seconds > 1)
+                        if (gameTime.TotalGameTime.TotalSeconds > 1)
                         {
                             currentState = GameState.StateOptionScreen;
                         }

@@ -1,29 +1,41 @@
 using System;
+using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using CutandRun;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Audio;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace CutandRun.Tests
 {
     /// <summary>
-    /// Game1 as Program starts it, driven frame by frame at 1/60 s with four virtual SDL pads, so a
-    /// test plays it as people with pads would.
+    /// Game1 as Program starts it, driven frame by frame at its fixed 1/60 s step with four
+    /// virtual SDL pads, so that a test plays it as people with pads would. Each driver is a new
+    /// start: the statics that outlive an instance are set back to their first values.
     /// </summary>
     public class GameDriver : Game1
     {
         public enum Pad { A = 0, B = 1, X = 2, Y = 3, Back = 4, Start = 6, Up = 11, Down = 12, Left = 13, Right = 14 }
 
+
         static readonly IntPtr sdl = (IntPtr)typeof(Game).Assembly.GetType("Sdl")
             .GetField("NativeLibrary", BindingFlags.Public | BindingFlags.Static).GetValue(null);
         static IntPtr[] pads;
+        // Every start stays referenced: a finalised window takes its X connection down with it.
+        static readonly System.Collections.Generic.List<GameDriver> started = new System.Collections.Generic.List<GameDriver>();
 
         TimeSpan total;
         public bool ExitRequested;
 
-        public unsafe GameDriver()
+        /// <summary>The user's data folder, where the save lands: a new empty one unless given.</summary>
+        public readonly string SaveFolder;
+
+        public unsafe GameDriver(string saveFolder = null)
         {
+            SaveFolder = saveFolder ?? Directory.CreateTempSubdirectory("cutandrun-").FullName;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", SaveFolder);
             if (pads == null)
             {
                 // SDL starts in Game1's constructor; the pads take PlayerIndex One to Four in this order.
@@ -34,7 +46,25 @@ namespace CutandRun.Tests
                     pads[i] = ((delegate* unmanaged<int, IntPtr>)Fn("SDL_JoystickOpen"))(index);
                 }
             }
+            currentState = GameState.StatePressStartScreen;
+            realRaceDist = 100f;
+            isHurdleRace = false;
+            StorageDevice = null;
+            for (int i = 0; i < 4; i++)
+            {
+                LogicalGamer.SetPlayerIndex((LogicalGamerIndex)i, (PlayerIndex)i);
+            }
+            started.Add(this);
             RunOneFrame();
+        }
+
+        /// <summary>A new start that has pressed Start on pad one and shows the title.</summary>
+        public static GameDriver AtTitle(string saveFolder = null)
+        {
+            GameDriver game = new GameDriver(saveFolder);
+            game.Frames(70);
+            game.Press(0, Pad.Start);
+            return game;
         }
 
         static IntPtr Fn(string name) { return NativeLibrary.GetExport(sdl, name); }
@@ -45,10 +75,10 @@ namespace CutandRun.Tests
             ((delegate* unmanaged<void>)Fn("SDL_JoystickUpdate"))();
         }
 
-        /// <summary>Axis 0 is the left stick's X, 1 its Y (down is positive in SDL).</summary>
-        public unsafe void Stick(int pad, int axis, float value)
+        /// <summary>The left stick's X, from -1 (left) to 1 (right).</summary>
+        public unsafe void StickX(int pad, float value)
         {
-            ((delegate* unmanaged<IntPtr, int, short, int>)Fn("SDL_JoystickSetVirtualAxis"))(pads[pad], axis, (short)(value * 32767));
+            ((delegate* unmanaged<IntPtr, int, short, int>)Fn("SDL_JoystickSetVirtualAxis"))(pads[pad], 0, (short)Math.Clamp(value * 32768, -32768, 32767));
             ((delegate* unmanaged<void>)Fn("SDL_JoystickUpdate"))();
         }
 
@@ -56,9 +86,8 @@ namespace CutandRun.Tests
         {
             for (int i = 0; i < count; i++)
             {
-                TimeSpan step = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
-                total += step;
-                GameTime gameTime = new GameTime(total, step);
+                total += TargetElapsedTime;
+                GameTime gameTime = new GameTime(total, TargetElapsedTime);
                 Update(gameTime);
                 Draw(gameTime);
             }
@@ -73,18 +102,56 @@ namespace CutandRun.Tests
             Frames(1);
         }
 
-        /// <summary>Waits out the screens' first second, which ignores some presses.</summary>
-        public void Settle()
+        /// <summary>Moves a menu's highlight down a number of times, then presses A.</summary>
+        public void Pick(int downs)
         {
-            while (total.Seconds <= 1)
+            for (int i = 0; i < downs; i++)
             {
+                Press(0, Pad.Down);
+            }
+            Press(0, Pad.A);
+        }
+
+        /// <summary>Title to the race: Events, the join screen and race options, then how to play.</summary>
+        public void ToRace()
+        {
+            Pick(0);
+            Press(0, Pad.A);
+            Press(0, Pad.A);
+            Press(0, Pad.A);
+            Assert.Equal(GameState.StateGamePlaying, currentState);
+        }
+
+        /// <summary>Waits through the two seconds before the countdown and its five to the gun.</summary>
+        public void WaitForGun()
+        {
+            Frames(60 * 7 + 2);
+            Assert.True(Field<bool>("raceon"));
+        }
+
+        /// <summary>Player one presses A or B, alternately, every 'every' frames, while the race
+        /// runs or for at most 'frames' frames.</summary>
+        public void Mash(int every, int frames)
+        {
+            for (int i = 0; i < frames && currentState == GameState.StateGamePlaying; i++)
+            {
+                Pad button = (i / every) % 2 == 0 ? Pad.A : Pad.B;
+                Set(0, button, i % every == 0);
                 Frames(1);
             }
+            Set(0, Pad.A, false);
+            Set(0, Pad.B, false);
         }
 
         public T Field<T>(string name)
         {
             return (T)typeof(Game1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
+        }
+
+        public float CategoryVolume(string name)
+        {
+            object category = Field<AudioEngine>("audioEngine").GetCategory(name);
+            return ((float[])category.GetType().GetField("_volume", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(category))[0];
         }
 
         protected override void OnExiting(object sender, ExitingEventArgs args)

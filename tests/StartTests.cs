@@ -1,3 +1,5 @@
+using System.IO;
+using Microsoft.Xna.Framework.Audio;
 using Xunit;
 
 namespace CutandRun.Tests
@@ -5,19 +7,20 @@ namespace CutandRun.Tests
     public class StartTests
     {
         [Fact]
-        public void StartOnAPadOpensTheTitle()
+        public void StartOnAnyPadMakesItPlayerOneAndOpensTheTitle()
         {
             GameDriver game = new GameDriver();
             game.Frames(30);
+            game.Press(2, GameDriver.Pad.Start);
             Assert.Equal(Game1.GameState.StatePressStartScreen, Game1.currentState);
-            game.Settle();
-            game.Press(0, GameDriver.Pad.Start);
+
+            game.Frames(40);
+            game.Press(2, GameDriver.Pad.Start);
+
             Assert.Equal(Game1.GameState.StateTitleScreen, Game1.currentState);
-            Game1.currentState = Game1.GameState.StatePressStartScreen;
-            GameDriver second = new GameDriver();
-            second.Settle();
-            second.Press(0, GameDriver.Pad.Start);
-            Assert.Equal(Game1.GameState.StateTitleScreen, Game1.currentState);
+            Assert.Equal(Microsoft.Xna.Framework.PlayerIndex.Three, Game1.LogicalGamer.GetPlayerIndex(Game1.LogicalGamerIndex.One));
+            Assert.True(game.Field<Cue>("introMusic").IsPlaying);
+            Assert.True(File.Exists(Path.Combine(game.SaveFolder, "Cut and Run GameSave", "save0001.sav")));
         }
     }
 }

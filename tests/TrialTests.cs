@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using Microsoft.Xna.Framework.GamerServices;
+using Xunit;
+
+namespace CutandRun.Tests
+{
+    public class TrialTests : IDisposable
+    {
+        public void Dispose() { Guide.SimulateTrialMode = true; }
+
+        [Fact]
+        public void TheTrialOffersBuyGameAndLocksJoiningAndRaceOptions()
+        {
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            GameDriver game;
+            try
+            {
+                game = GameDriver.AtTitle();
+                game.Pick(3);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("Sign-in: refused", output.ToString());
+            Assert.Equal(Game1.GameState.StateTitleScreen, Game1.currentState);
+
+            game.Press(0, GameDriver.Pad.Down);
+            game.Pick(1);
+            Assert.Equal(Game1.GameState.StatePlayerJoinScreen, Game1.currentState);
+            game.Press(1, GameDriver.Pad.A);
+            Assert.Equal(1, game.Field<int>("numPlayer"));
+
+            game.Press(0, GameDriver.Pad.A);
+            game.Press(0, GameDriver.Pad.Down);
+            game.Press(0, GameDriver.Pad.Right);
+            game.Press(0, GameDriver.Pad.Down);
+            game.Press(0, GameDriver.Pad.Right);
+            Assert.Equal(100f, Game1.realRaceDist);
+            Assert.False(Game1.isHurdleRace);
+        }
+
+        [Fact]
+        public void TheRecordsAreSavedWhenTheTrialEnds()
+        {
+            GameDriver game = GameDriver.AtTitle();
+            string save = Path.Combine(game.SaveFolder, "Cut and Run GameSave", "save0001.sav");
+            File.Delete(save);
+
+            Guide.SimulateTrialMode = false;
+            game.Frames(1);
+
+            Assert.True(File.Exists(save));
+        }
+    }
+}
