@@ -32,6 +32,12 @@ namespace CutandRun.Tests
             Assert.InRange(metresLeft, 1, 99);
             Assert.True(game.Field<float[]>("runspeed")[1] > 1);
 
+            while (!game.Field<bool>("raceWon"))
+            {
+                game.Mash(8, 8);
+            }
+            game.Mash(8, 120);
+            Assert.InRange(game.Field<float>("winMessageTimer"), 2f, 2.2f);
             game.Mash(8, 60 * 30);
 
             Assert.Equal(Game1.GameState.StateGameOver, Game1.currentState);
@@ -63,6 +69,7 @@ namespace CutandRun.Tests
             List<string> rows = Rows();
             Assert.Equal(Game1.GameState.StateGameOver, Game1.currentState);
             Assert.Equal("Player 2 DNF", rows[3]);
+            Assert.Equal("Player 1", game.Field<Game1.GameData>("gameData").worldRecordName[0]);
         }
 
         [Fact]
@@ -84,7 +91,7 @@ namespace CutandRun.Tests
         }
 
         [Fact]
-        public void XInTimeClearsAHurdleAndRunningIntoOneLosesSpeedAndKnocksItOver()
+        public void XInTimeClearsAHurdleRunningIntoOneKnocksItOverAndTheRecordGoesToAHurdleSlot()
         {
             Guide.SimulateTrialMode = false;
             GameDriver game = GameDriver.AtTitle();
@@ -125,6 +132,19 @@ namespace CutandRun.Tests
             Assert.True(runspeed[0] < before / 1.4f);
             Assert.True(game.Field<ThreeDObject[]>("hurdle2")[0].rotation.X < 0);
             Assert.NotNull(game.Field<Microsoft.Xna.Framework.Audio.Cue>("hurdleHit"));
+
+            for (int hurdle = 15; hurdle <= 50; hurdle += 5)
+            {
+                while (dist[0] < hurdle - 18 * runspeed[0] * 0.03f)
+                {
+                    game.Mash(4, 4);
+                }
+                game.Press(0, GameDriver.Pad.X);
+            }
+            game.Mash(4, 60 * 40);
+            Game1.GameData records = game.Field<Game1.GameData>("gameData");
+            Assert.Equal("Player 1", records.worldRecordName[15]);
+            Assert.Equal("Captain Runnigan", records.worldRecordName[0]);
         }
 
         [Fact]
