@@ -129,18 +129,18 @@ namespace CutandRun.Tests
             Assert.True(Field<bool>("raceon"));
         }
 
-        /// <summary>Player one presses A or B, alternately, every 'every' frames, while the race
-        /// runs or for at most 'frames' frames.</summary>
-        public void Mash(int every, int frames)
+        /// <summary>A pad presses A or B, alternately, every 'every' frames, while the race runs or
+        /// for at most 'frames' frames.</summary>
+        public void Mash(int every, int frames, int pad = 0)
         {
             for (int i = 0; i < frames && currentState == GameState.StateGamePlaying; i++)
             {
                 Pad button = (i / every) % 2 == 0 ? Pad.A : Pad.B;
-                Set(0, button, i % every == 0);
+                Set(pad, button, i % every == 0);
                 Frames(1);
             }
-            Set(0, Pad.A, false);
-            Set(0, Pad.B, false);
+            Set(pad, Pad.A, false);
+            Set(pad, Pad.B, false);
         }
 
         public T Field<T>(string name)

@@ -62,7 +62,7 @@ namespace CutandRun.Tests
         }
 
         [Fact]
-        public void RecordsScreenListsThirtyRecordsAndBGoesBack()
+        public void RecordsScreenListsThirtyRecordsAndBGoesBackEvenAMinuteIn()
         {
             GameDriver game = GameDriver.AtTitle();
             game.Pick(2);
@@ -72,6 +72,7 @@ namespace CutandRun.Tests
             Assert.Equal(30, records.worldRecordName.Length);
             Assert.Equal("Captain Runnigan", records.worldRecordName[0]);
             Assert.Equal("3:45.000", records.worldRecordTimeText[29]);
+            game.Frames(60 * 59);
             game.Press(0, GameDriver.Pad.B);
             Assert.Equal(Game1.GameState.StateTitleScreen, Game1.currentState);
         }

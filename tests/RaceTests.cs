@@ -64,12 +64,12 @@ namespace CutandRun.Tests
             game.Press(0, GameDriver.Pad.A);
             game.Press(0, GameDriver.Pad.A);
             game.WaitForGun();
-            game.Mash(4, 60 * 60);
+            game.Mash(4, 60 * 60, 1);
 
             List<string> rows = Rows();
             Assert.Equal(Game1.GameState.StateGameOver, Game1.currentState);
-            Assert.Equal("Player 2 DNF", rows[3]);
-            Assert.Equal("Player 1", game.Field<Game1.GameData>("gameData").worldRecordName[0]);
+            Assert.Equal("Player 1 DNF", rows[3]);
+            Assert.Equal("Player 2", game.Field<Game1.GameData>("gameData").worldRecordName[0]);
         }
 
         [Fact]
