@@ -143,6 +143,23 @@ namespace CutandRun.Tests
             Set(pad, Pad.B, false);
         }
 
+        /// <summary>What the game and its stand-ins print to the console while the action runs.</summary>
+        public static string Printed(Action action)
+        {
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
         public T Field<T>(string name)
         {
             return (T)typeof(Game1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);

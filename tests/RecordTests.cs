@@ -68,22 +68,16 @@ namespace CutandRun.Tests
         [Fact]
         public void AStorageFailureShowsTheErrorAndTheGameGoesOn()
         {
-            string notAFolder = Path.GetTempFileName();
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            try
+            GameDriver game = null;
+            string printed = GameDriver.Printed(() =>
             {
-                GameDriver game = GameDriver.AtTitle(notAFolder);
+                game = GameDriver.AtTitle(Path.GetTempFileName());
                 game.Frames(2);
-                game.Pick(2);
-                Assert.Equal(Game1.GameState.StateWorldRecordScreen, Game1.currentState);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Contains("Storage Error", output.ToString());
+            });
+
+            Assert.Contains("Storage Error", printed);
+            game.Pick(2);
+            Assert.Equal(Game1.GameState.StateWorldRecordScreen, Game1.currentState);
         }
     }
 }

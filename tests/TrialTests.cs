@@ -12,20 +12,8 @@ namespace CutandRun.Tests
         [Fact]
         public void TheTrialOffersBuyGameAndLocksJoiningAndRaceOptions()
         {
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            GameDriver game;
-            try
-            {
-                game = GameDriver.AtTitle();
-                game.Pick(3);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Contains("Sign-in: refused", output.ToString());
+            GameDriver game = GameDriver.AtTitle();
+            Assert.Contains("Sign-in: refused", GameDriver.Printed(() => game.Pick(3)));
             Assert.Equal(Game1.GameState.StateTitleScreen, Game1.currentState);
 
             game.Press(0, GameDriver.Pad.Down);
