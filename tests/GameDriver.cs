@@ -93,13 +93,16 @@ namespace CutandRun.Tests
             }
         }
 
-        /// <summary>Presses and releases a button, a frame each way.</summary>
-        public void Press(int pad, Pad button)
+        /// <summary>Presses and releases each button in turn, a frame each way.</summary>
+        public void Press(int pad, params Pad[] buttons)
         {
-            Set(pad, button, true);
-            Frames(1);
-            Set(pad, button, false);
-            Frames(1);
+            foreach (Pad button in buttons)
+            {
+                Set(pad, button, true);
+                Frames(1);
+                Set(pad, button, false);
+                Frames(1);
+            }
         }
 
         /// <summary>Moves a menu's highlight down a number of times, then presses A.</summary>
@@ -115,10 +118,7 @@ namespace CutandRun.Tests
         /// <summary>Title to the race: Events, the join screen and race options, then how to play.</summary>
         public void ToRace()
         {
-            Pick(0);
-            Press(0, Pad.A);
-            Press(0, Pad.A);
-            Press(0, Pad.A);
+            Press(0, Pad.A, Pad.A, Pad.A, Pad.A);
             Assert.Equal(GameState.StateGamePlaying, currentState);
         }
 

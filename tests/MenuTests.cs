@@ -84,8 +84,7 @@ namespace CutandRun.Tests
             game.Pick(0);
 
             game.Press(1, GameDriver.Pad.A);
-            game.Press(3, GameDriver.Pad.A);
-            game.Press(3, GameDriver.Pad.A);
+            game.Press(3, GameDriver.Pad.A, GameDriver.Pad.A);
             Assert.Equal(3, game.Field<int>("numPlayer"));
             Assert.Equal(Microsoft.Xna.Framework.PlayerIndex.Four, Game1.LogicalGamer.GetPlayerIndex(Game1.LogicalGamerIndex.Three));
 
@@ -114,15 +113,12 @@ namespace CutandRun.Tests
             game.Pick(0);
             game.Press(0, GameDriver.Pad.A);
 
-            game.Press(0, GameDriver.Pad.Down);
-            game.Press(0, GameDriver.Pad.Left);
+            game.Press(0, GameDriver.Pad.Down, GameDriver.Pad.Left);
             Assert.Equal(1500f, Game1.realRaceDist);
-            game.Press(0, GameDriver.Pad.Right);
-            game.Press(0, GameDriver.Pad.Right);
+            game.Press(0, GameDriver.Pad.Right, GameDriver.Pad.Right);
             Assert.Equal(200f, Game1.realRaceDist);
 
-            game.Press(0, GameDriver.Pad.Down);
-            game.Press(0, GameDriver.Pad.Right);
+            game.Press(0, GameDriver.Pad.Down, GameDriver.Pad.Right);
             Assert.True(Game1.isHurdleRace);
             Assert.Equal(210f, Game1.realRaceDist);
 
@@ -141,8 +137,7 @@ namespace CutandRun.Tests
 
             game.Press(0, GameDriver.Pad.A);
             Assert.Equal(Game1.GameState.StateHowToPlayScreen, Game1.currentState);
-            game.Press(0, GameDriver.Pad.B);
-            game.Press(0, GameDriver.Pad.B);
+            game.Press(0, GameDriver.Pad.B, GameDriver.Pad.B);
             Assert.Equal(Game1.GameState.StatePlayerJoinScreen, Game1.currentState);
         }
 
@@ -151,13 +146,10 @@ namespace CutandRun.Tests
         {
             GameDriver game = GameDriver.AtTitle();
             game.Pick(0);
-            game.Press(0, GameDriver.Pad.A);
-            game.Press(0, GameDriver.Pad.A);
-            game.Press(0, GameDriver.Pad.B);
+            game.Press(0, GameDriver.Pad.A, GameDriver.Pad.A, GameDriver.Pad.B);
             Assert.Equal(Game1.GameState.StateRaceOptionScreen, Game1.currentState);
 
-            game.Press(0, GameDriver.Pad.A);
-            game.Press(0, GameDriver.Pad.A);
+            game.Press(0, GameDriver.Pad.A, GameDriver.Pad.A);
 
             Assert.Equal(Game1.GameState.StateGamePlaying, Game1.currentState);
             Assert.True(game.Field<Microsoft.Xna.Framework.Audio.Cue>("stadiumNoise").IsPlaying);

@@ -60,9 +60,7 @@ namespace CutandRun.Tests
             GameDriver game = GameDriver.AtTitle();
             game.Pick(0);
             game.Press(1, GameDriver.Pad.A);
-            game.Press(0, GameDriver.Pad.A);
-            game.Press(0, GameDriver.Pad.A);
-            game.Press(0, GameDriver.Pad.A);
+            game.Press(0, GameDriver.Pad.A, GameDriver.Pad.A, GameDriver.Pad.A);
             game.WaitForGun();
             game.Mash(4, 60 * 60, 1);
 
@@ -96,14 +94,8 @@ namespace CutandRun.Tests
             Guide.SimulateTrialMode = false;
             GameDriver game = GameDriver.AtTitle();
             game.Pick(0);
-            game.Press(0, GameDriver.Pad.A);
-            game.Press(0, GameDriver.Pad.Down);
-            game.Press(0, GameDriver.Pad.Down);
-            game.Press(0, GameDriver.Pad.Right);
-            game.Press(0, GameDriver.Pad.Up);
-            game.Press(0, GameDriver.Pad.Up);
-            game.Press(0, GameDriver.Pad.A);
-            game.Press(0, GameDriver.Pad.A);
+            game.Press(0, GameDriver.Pad.A, GameDriver.Pad.Down, GameDriver.Pad.Down, GameDriver.Pad.Right);
+            game.Press(0, GameDriver.Pad.Up, GameDriver.Pad.Up, GameDriver.Pad.A, GameDriver.Pad.A);
             Assert.Equal(110f, Game1.realRaceDist);
             game.WaitForGun();
 
@@ -163,8 +155,7 @@ namespace CutandRun.Tests
             game.Frames(10);
             Assert.True(game.Field<float>("totalraceduration") > clock);
 
-            game.Press(0, GameDriver.Pad.Start);
-            game.Press(0, GameDriver.Pad.Y);
+            game.Press(0, GameDriver.Pad.Start, GameDriver.Pad.Y);
 
             Assert.Equal(Game1.GameState.StateGameOver, Game1.currentState);
             Assert.Equal(new[] { "Retired", "Retired", "Retired", "Retired" }, Game1.finishingOrderTimeText);

@@ -44,19 +44,13 @@ namespace CutandRun.Tests
             Guide.SimulateTrialMode = false;
             GameDriver game = GameDriver.AtTitle();
             game.Pick(0);
-            game.Press(0, GameDriver.Pad.A);
-            game.Press(0, GameDriver.Pad.Up);
-            game.Press(0, GameDriver.Pad.Up);
-            game.Press(0, GameDriver.Pad.Up);
+            game.Press(0, GameDriver.Pad.A, GameDriver.Pad.Up, GameDriver.Pad.Up, GameDriver.Pad.Up);
             game.StickX(0, -1);
             game.Frames(1);
             game.StickX(0, 0);
             Assert.Equal(197, game.Field<int>("speedInhibitor"));
-            game.Press(0, GameDriver.Pad.Down);
-            game.Press(0, GameDriver.Pad.Down);
-            game.Press(0, GameDriver.Pad.Down);
-            game.Press(0, GameDriver.Pad.A);
-            game.Press(0, GameDriver.Pad.A);
+            game.Press(0, GameDriver.Pad.Down, GameDriver.Pad.Down, GameDriver.Pad.Down);
+            game.Press(0, GameDriver.Pad.A, GameDriver.Pad.A);
 
             game.WaitForGun();
             game.Mash(4, 60 * 40);

@@ -23,10 +23,7 @@ namespace CutandRun.Tests
             Assert.Equal(1, game.Field<int>("numPlayer"));
 
             game.Press(0, GameDriver.Pad.A);
-            game.Press(0, GameDriver.Pad.Down);
-            game.Press(0, GameDriver.Pad.Right);
-            game.Press(0, GameDriver.Pad.Down);
-            game.Press(0, GameDriver.Pad.Right);
+            game.Press(0, GameDriver.Pad.Down, GameDriver.Pad.Right, GameDriver.Pad.Down, GameDriver.Pad.Right);
             Assert.Equal(100f, Game1.realRaceDist);
             Assert.False(Game1.isHurdleRace);
         }
