@@ -53,7 +53,6 @@ namespace CustomAvatarAnimation
             {
                 if (loop && length > TimeSpan.Zero)
                 {
-                    Advance(length);
                     Restart();
                     time = TimeSpan.FromTicks(time.Ticks % length.Ticks);
                 }
