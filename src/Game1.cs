@@ -977,7 +977,7 @@ namespace CutandRun
                             {
                                 mainMenu.selectPrev();
                             }
-                            if (gamePadState[i].ThumbSticks.Left.Y >= -0.2f && previousGamePadState[i].ThumbSticks.Left.Y < -0.2f
+                            if (gamePadState[i].ThumbSticks.Left.Y <= -0.2f && previousGamePadState[i].ThumbSticks.Left.Y > -0.2f
                                 ||
                             gamePadState[i].DPad.Down == ButtonState.Pressed &&
                             previousGamePadState[i].DPad.Down == ButtonState.Released)
@@ -1018,7 +1018,7 @@ namespace CutandRun
                             {
                                 mainMenuTrial.selectPrev();
                             }
-                            if (gamePadState[i].ThumbSticks.Left.Y >= -0.2f && previousGamePadState[i].ThumbSticks.Left.Y < -0.2f
+                            if (gamePadState[i].ThumbSticks.Left.Y <= -0.2f && previousGamePadState[i].ThumbSticks.Left.Y > -0.2f
                                 ||
                             gamePadState[i].DPad.Down == ButtonState.Pressed && previousGamePadState[i].DPad.Down == ButtonState.Released)
                             {
@@ -1612,7 +1612,7 @@ namespace CutandRun
                         {
                             optionMenu.selectPrev();
                         }
-                        if (gamePadState[0].ThumbSticks.Left.Y >= -0.2f && previousGamePadState[0].ThumbSticks.Left.Y < -0.2f
+                        if (gamePadState[0].ThumbSticks.Left.Y <= -0.2f && previousGamePadState[0].ThumbSticks.Left.Y > -0.2f
                             ||
                             gamePadState[0].DPad.Down == ButtonState.Pressed &&
                             previousGamePadState[0].DPad.Down == ButtonState.Released)
@@ -1671,7 +1671,7 @@ namespace CutandRun
                         {
                             raceOptionMenu.selectPrev();
                         }
-                        if (gamePadState[0].ThumbSticks.Left.Y >= -0.2f && previousGamePadState[0].ThumbSticks.Left.Y < -0.2f
+                        if (gamePadState[0].ThumbSticks.Left.Y <= -0.2f && previousGamePadState[0].ThumbSticks.Left.Y > -0.2f
                             ||
                             gamePadState[0].DPad.Down == ButtonState.Pressed &&
                             previousGamePadState[0].DPad.Down == ButtonState.Released)
@@ -1726,7 +1726,7 @@ namespace CutandRun
                                     }
                                 }
                             }
-                            if (gamePadState[0].ThumbSticks.Left.X >= -.2f && previousGamePadState[0].ThumbSticks.Left.X < -0.2f
+                            if (gamePadState[0].ThumbSticks.Left.X <= -.2f && previousGamePadState[0].ThumbSticks.Left.X > -0.2f
                                 || gamePadState[0].DPad.Left == ButtonState.Pressed && previousGamePadState[0].DPad.Left == ButtonState.Released)
                             {
                                 if (raceOptionMenu.curMenuItem == 1)
@@ -1774,7 +1774,7 @@ namespace CutandRun
                                     }
                                 }
                             }
-                            if (gamePadState[0].ThumbSticks.Left.X >= -.2f && previousGamePadState[0].ThumbSticks.Left.X < -0.2f
+                            if (gamePadState[0].ThumbSticks.Left.X <= -.2f && previousGamePadState[0].ThumbSticks.Left.X > -0.2f
                                 || gamePadState[0].DPad.Left == ButtonState.Pressed && previousGamePadState[0].DPad.Left == ButtonState.Released)
                             {
                                 if (raceOptionMenu.curMenuItem == 2)
@@ -1945,12 +1945,13 @@ namespace CutandRun
                                 && previousGamePadStateJoin[i].Buttons.A == ButtonState.Released
                                && numPlayer == 3)
                             {
-                                // For slot 4 the first two physical pads must also have A
-                                // released, on top of the logical pads checked below.
-                                if (GamePad.GetState(PlayerIndex.One).Buttons.A
+                                // For slot 4 the first two physical pads, unless one is the pad
+                                // joining, must also have A released, on top of the logical pads
+                                // checked below.
+                                if ((PlayerIndex)i == PlayerIndex.One || GamePad.GetState(PlayerIndex.One).Buttons.A
                                     == ButtonState.Released)
                                 {
-                                    if (GamePad.GetState(PlayerIndex.Two).Buttons.A
+                                    if ((PlayerIndex)i == PlayerIndex.Two || GamePad.GetState(PlayerIndex.Two).Buttons.A
                                         == ButtonState.Released)
                                     {
                                         if (GamePad.GetState(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One)).Buttons.A
@@ -2265,7 +2266,7 @@ namespace CutandRun
                     // computer power and to preserve consistancy across all computers      //
                     // and speeds.                                                          //
                     //////////////////////////////////////////////////////////////////////////
-                    if (hurdleJumpHeight[i] == 0)
+                    if (hurdleJumpHeight[i] == 0 && i < numPlayer)
                     {
                         if (gamePadState[i].Buttons.X == ButtonState.Pressed)
                         {
@@ -2338,11 +2339,11 @@ namespace CutandRun
                             runspeed[i] /= 1.4f;
                             hurdle1Hit[i] = true;
                         }
-                        // Knocked hurdles tip by 1 degree per 10 ms, clamped to -90 degrees. The
-                        // sound plays only during the first degree of the fall and never for a
-                        // runner who has finished.
+                        // Knocked hurdles tip by 1 degree per 10 ms, once a frame (on the first
+                        // pass of this loop), clamped to -90 degrees. The sound plays only during
+                        // the first degree of the fall and never for a runner who has finished.
                         if (hurdle1Hit[i] &&
-                            runnerPosition[i] > -1.5f)
+                            runnerPosition[i] > -1.5f && j == 0)
                         {
                             hurdle1[i].rotation.X -= MathHelper.ToRadians(1.0f) * (gameTime.ElapsedGameTime.Milliseconds / 10);
                             hurdle1[i].rotation.X = MathHelper.Clamp(hurdle1[i].rotation.X, MathHelper.ToRadians(-90), 0);
@@ -2363,7 +2364,7 @@ namespace CutandRun
                             hurdle2Hit[i] = true;
                         }
                         if (hurdle2Hit[i] &&
-                            runnerPosition[i] > -1.5f)
+                            runnerPosition[i] > -1.5f && j == 0)
                         {
                             hurdle2[i].rotation.X -= MathHelper.ToRadians(1.0f) * (gameTime.ElapsedGameTime.Milliseconds / 10);
                             hurdle2[i].rotation.X = MathHelper.Clamp(hurdle2[i].rotation.X, MathHelper.ToRadians(-90), 0);
@@ -3213,7 +3214,7 @@ namespace CutandRun
                     string filename = System.IO.Path.Combine(container.Path, "save0001.sav");
 
                     // FileMode.Create replaces the whole previous save with all 30 records.
-                    System.IO.FileStream f = System.IO.File.Open(filename, System.IO.FileMode.Create);
+                    using System.IO.FileStream f = System.IO.File.Open(filename, System.IO.FileMode.Create);
                     XmlSerializer s = new XmlSerializer(typeof(GameData));
                     s.Serialize(f, gameData);
                     f.Close();
@@ -3246,7 +3247,7 @@ namespace CutandRun
                     // finds one.
                     if (System.IO.File.Exists(filename))
                     {
-                        System.IO.FileStream reader = System.IO.File.Open(filename, System.IO.FileMode.Open);
+                        using System.IO.FileStream reader = System.IO.File.Open(filename, System.IO.FileMode.Open);
                         XmlSerializer x = new XmlSerializer(typeof(GameData));
                         gameData = (GameData)x.Deserialize(reader);
                         reader.Close();
@@ -3255,7 +3256,7 @@ namespace CutandRun
                     }
                     else
                     {
-                        System.IO.FileStream save = System.IO.File.Open(filename, System.IO.FileMode.Create);
+                        using System.IO.FileStream save = System.IO.File.Open(filename, System.IO.FileMode.Create);
                         XmlSerializer s = new XmlSerializer(typeof(GameData));
                         s.Serialize(save, gameData);
                         save.Close();

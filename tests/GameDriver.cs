@@ -129,18 +129,25 @@ namespace CutandRun.Tests
             Assert.True(Field<bool>("raceon"));
         }
 
-        /// <summary>A pad presses A or B, alternately, every 'every' frames, while the race runs or
-        /// for at most 'frames' frames.</summary>
-        public void Mash(int every, int frames, int pad = 0)
+        /// <summary>The pads (pad one if none is given) press A or B, alternately, every 'every'
+        /// frames, while the race runs or for at most 'frames' frames.</summary>
+        public void Mash(int every, int frames, params int[] pads)
         {
+            pads = pads.Length == 0 ? new[] { 0 } : pads;
             for (int i = 0; i < frames && currentState == GameState.StateGamePlaying; i++)
             {
                 Pad button = (i / every) % 2 == 0 ? Pad.A : Pad.B;
-                Set(pad, button, i % every == 0);
+                foreach (int pad in pads)
+                {
+                    Set(pad, button, i % every == 0);
+                }
                 Frames(1);
             }
-            Set(pad, Pad.A, false);
-            Set(pad, Pad.B, false);
+            foreach (int pad in pads)
+            {
+                Set(pad, Pad.A, false);
+                Set(pad, Pad.B, false);
+            }
         }
 
         /// <summary>What the game and its stand-ins print to the console while the action runs.</summary>

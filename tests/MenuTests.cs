@@ -104,6 +104,16 @@ namespace CutandRun.Tests
             game.Pick(0);
             game.Press(0, GameDriver.Pad.A);
             Assert.Equal(Game1.GameState.StateRaceOptionScreen, Game1.currentState);
+
+            // Player one on pad three: the last pad to join is pad one, which is the one pressing A.
+            game = new GameDriver();
+            game.Frames(70);
+            game.Press(2, GameDriver.Pad.Start, GameDriver.Pad.A);
+            game.Press(3, GameDriver.Pad.A);
+            game.Press(1, GameDriver.Pad.A);
+            game.Press(0, GameDriver.Pad.A);
+            Assert.Equal(4, game.Field<int>("numPlayer"));
+            Assert.Equal(Microsoft.Xna.Framework.PlayerIndex.One, Game1.LogicalGamer.GetPlayerIndex(Game1.LogicalGamerIndex.Four));
         }
 
         [Fact]

@@ -68,6 +68,21 @@ namespace CutandRun.Tests
             Assert.Equal(Game1.GameState.StateGameOver, Game1.currentState);
             Assert.Equal("Player 1 DNF", rows[3]);
             Assert.Equal("Player 2", game.Field<Game1.GameData>("gameData").worldRecordName[0]);
+
+            // Both humans finish: the end timer still runs five seconds, once a frame.
+            game.Press(0, GameDriver.Pad.Start);
+            game.Pick(0);
+            game.Press(0, GameDriver.Pad.A, GameDriver.Pad.A, GameDriver.Pad.A);
+            game.WaitForGun();
+            bool[] raceWin = game.Field<bool[]>("raceWin");
+            while (!raceWin[0] || !raceWin[1])
+            {
+                game.Mash(4, 4, 0, 1);
+            }
+            game.Frames(60 * 4);
+            Assert.Equal(Game1.GameState.StateGamePlaying, Game1.currentState);
+            game.Frames(60 * 2);
+            Assert.Equal(Game1.GameState.StateGameOver, Game1.currentState);
         }
 
         [Fact]
@@ -94,10 +109,13 @@ namespace CutandRun.Tests
             Guide.SimulateTrialMode = false;
             GameDriver game = GameDriver.AtTitle();
             game.Pick(0);
-            game.Press(0, GameDriver.Pad.A, GameDriver.Pad.Down, GameDriver.Pad.Down, GameDriver.Pad.Right);
+            // Y sends the empty slots to pad one, whose X must still jump only player one.
+            game.Press(0, GameDriver.Pad.Y, GameDriver.Pad.A, GameDriver.Pad.Down, GameDriver.Pad.Down, GameDriver.Pad.Right);
             game.Press(0, GameDriver.Pad.Up, GameDriver.Pad.Up, GameDriver.Pad.A, GameDriver.Pad.A);
             Assert.Equal(110f, Game1.realRaceDist);
             game.WaitForGun();
+            game.Press(0, GameDriver.Pad.X);
+            Assert.Equal(new[] { true, false, false, false }, game.Field<bool[]>("isHurdleJumping"));
 
             float[] dist = game.Field<float[]>("dist");
             float[] runspeed = game.Field<float[]>("runspeed");
