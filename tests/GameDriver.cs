@@ -32,6 +32,9 @@ namespace CutandRun.Tests
         /// <summary>The user's data folder, where the save lands: a new empty one unless given.</summary>
         public readonly string SaveFolder;
 
+        /// <summary>The save file in SaveFolder.</summary>
+        public string SaveFile { get { return Path.Combine(SaveFolder, "Cut and Run GameSave", "save0001.sav"); } }
+
         public unsafe GameDriver(string saveFolder = null)
         {
             SaveFolder = saveFolder ?? Directory.CreateTempSubdirectory("cutandrun-").FullName;
@@ -58,12 +61,12 @@ namespace CutandRun.Tests
             RunOneFrame();
         }
 
-        /// <summary>A new start that has pressed Start on pad one and shows the title.</summary>
-        public static GameDriver AtTitle(string saveFolder = null)
+        /// <summary>A new start that has pressed Start on a pad, pad one unless given, and shows the title.</summary>
+        public static GameDriver AtTitle(string saveFolder = null, int pad = 0)
         {
             GameDriver game = new GameDriver(saveFolder);
             game.Frames(70);
-            game.Press(0, Pad.Start);
+            game.Press(pad, Pad.Start);
             return game;
         }
 

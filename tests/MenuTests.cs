@@ -106,9 +106,8 @@ namespace CutandRun.Tests
             Assert.Equal(Game1.GameState.StateRaceOptionScreen, Game1.currentState);
 
             // Player one on pad three: the last pad to join is pad one, which is the one pressing A.
-            game = new GameDriver();
-            game.Frames(70);
-            game.Press(2, GameDriver.Pad.Start, GameDriver.Pad.A);
+            game = GameDriver.AtTitle(pad: 2);
+            game.Press(2, GameDriver.Pad.A);
             game.Press(3, GameDriver.Pad.A);
             game.Press(1, GameDriver.Pad.A);
             game.Press(0, GameDriver.Pad.A);

@@ -71,8 +71,7 @@ namespace CutandRun.Tests
 
             // Both humans finish: the end timer still runs five seconds, once a frame.
             game.Press(0, GameDriver.Pad.Start);
-            game.Pick(0);
-            game.Press(0, GameDriver.Pad.A, GameDriver.Pad.A, GameDriver.Pad.A);
+            game.ToRace();
             game.WaitForGun();
             bool[] raceWin = game.Field<bool[]>("raceWin");
             while (!raceWin[0] || !raceWin[1])

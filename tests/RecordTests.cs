@@ -12,7 +12,7 @@ namespace CutandRun.Tests
 
         static Game1.GameData Saved(GameDriver game)
         {
-            using (FileStream file = File.OpenRead(Path.Combine(game.SaveFolder, "Cut and Run GameSave", "save0001.sav")))
+            using (FileStream file = File.OpenRead(game.SaveFile))
             {
                 return (Game1.GameData)new XmlSerializer(typeof(Game1.GameData)).Deserialize(file);
             }

@@ -20,7 +20,7 @@ namespace CutandRun.Tests
             Assert.Equal(Game1.GameState.StateTitleScreen, Game1.currentState);
             Assert.Equal(Microsoft.Xna.Framework.PlayerIndex.Three, Game1.LogicalGamer.GetPlayerIndex(Game1.LogicalGamerIndex.One));
             Assert.True(game.Field<Cue>("introMusic").IsPlaying);
-            Assert.True(File.Exists(Path.Combine(game.SaveFolder, "Cut and Run GameSave", "save0001.sav")));
+            Assert.True(File.Exists(game.SaveFile));
         }
     }
 }

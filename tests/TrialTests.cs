@@ -32,7 +32,7 @@ namespace CutandRun.Tests
         public void TheRecordsAreSavedWhenTheTrialEnds()
         {
             GameDriver game = GameDriver.AtTitle();
-            string save = Path.Combine(game.SaveFolder, "Cut and Run GameSave", "save0001.sav");
+            string save = game.SaveFile;
             File.Delete(save);
 
             Guide.SimulateTrialMode = false;
