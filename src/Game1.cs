@@ -284,7 +284,7 @@ namespace CutandRun
         bool[] raceWin = new bool[4];
 
         int falsestartcount = 0;
-        int numPlayer = (int)MathHelper.Clamp(1, 1, 4);
+        int numPlayer = MathHelper.Clamp(1, 1, 4);
 
         float totalraceduration;
         float raceduration;
@@ -1799,14 +1799,14 @@ namespace CutandRun
                                 speedInhibitor -= (int)(gamePadState[0].ThumbSticks.Left.X * 2);
                                 // 90..300 is the range that the slider and label maths in Draw map
                                 // onto 0..1.
-                                speedInhibitor = (int)MathHelper.Clamp(speedInhibitor, 90, 300);
+                                speedInhibitor = MathHelper.Clamp(speedInhibitor, 90, 300);
                             }
                             if (gamePadState[0].ThumbSticks.Left.X != 0 && raceOptionMenu.curMenuItem == 4)
                             {
                                 diff -= (int)(gamePadState[0].ThumbSticks.Left.X * 1.5f);
                                 // 15..115 keeps RandomNumber.Next(7, diff / 2) valid in
                                 // HurdleJump, because diff / 2 is never below 7.
-                                diff = (int)MathHelper.Clamp(diff, 15, 115);
+                                diff = MathHelper.Clamp(diff, 15, 115);
                             }
                             // This keeps A.I. skill at least as high as difficulty. Both are
                             // normalised to 0..1: diff over 15..115, speedInhibitor over 90..300.
@@ -2009,9 +2009,9 @@ namespace CutandRun
                             competitorNames[i] = "Player " + (i + 1).ToString();
                             numPlayer = 1;
                             playerLoggedIn[i] = false;
-                            LogicalGamer.SetPlayerIndex(LogicalGamerIndex.Two, (PlayerIndex)0);
-                            LogicalGamer.SetPlayerIndex(LogicalGamerIndex.Three, (PlayerIndex)0);
-                            LogicalGamer.SetPlayerIndex(LogicalGamerIndex.Four, (PlayerIndex)0);
+                            LogicalGamer.SetPlayerIndex(LogicalGamerIndex.Two, PlayerIndex.One);
+                            LogicalGamer.SetPlayerIndex(LogicalGamerIndex.Three, PlayerIndex.One);
+                            LogicalGamer.SetPlayerIndex(LogicalGamerIndex.Four, PlayerIndex.One);
                             avatarDescription[i] = AvatarDescription.CreateRandom();
                             avatarRenderer[i] =
                                 new AvatarRenderer(avatarDescription[i]);
@@ -2308,7 +2308,7 @@ namespace CutandRun
                         // Height rises by 0.06 per frame while gravity grows with elapsed jump
                         // time. At 16 ms frames the rise stops after about 300 ms at a peak near
                         // 0.5, and the runner lands after about 600 ms.
-                        hurdleJumpTime[i] += (float)gameTime.ElapsedGameTime.Milliseconds;
+                        hurdleJumpTime[i] += gameTime.ElapsedGameTime.Milliseconds;
                         hurdleJumpHeight[i] += hurdleJumpHeightVelocity;
                         hurdleJumpHeight[i] -= hurdleGravity * (hurdleJumpTime[i] / 200);
                     }
@@ -2613,7 +2613,7 @@ namespace CutandRun
                     // crossing.
                     if (raceWon && winMessageTimer < 4f)
                     {
-                        string output = ((finishingOrderName[0] as string)).ToString() + " Wins!";
+                        string output = finishingOrderName[0] + " Wins!";
                         Vector2 FontOrigin = font.MeasureString(output);
                         Vector2 FontPos = new Vector2(GraphicsDevice.Viewport.Width / 2,
                             GraphicsDevice.Viewport.Height / 2);
@@ -2644,11 +2644,11 @@ namespace CutandRun
                             else
                             {
                                 // A finished runner's label always shows 0m.
-                                spriteBatch.DrawString(fonthud, ((int)(dist[i] - dist[i])).ToString() + "m",
+                                spriteBatch.DrawString(fonthud, "0m",
                                     new Vector2(160 + (263 * i), 525), Color.Black);
                             }
 
-                            spriteBatch.DrawString(fonthud, (competitorNames[i] as string).ToString(),
+                            spriteBatch.DrawString(fonthud, competitorNames[i],
                                 new Vector2(146 + (263 * i), 589), Color.Black);
                         }
 
@@ -2667,14 +2667,14 @@ namespace CutandRun
                     if (isHurdleRace == false)
                     {
                         spriteBatch.DrawString(fontSmall, "WR - " +
-                            (gameData.worldRecordTimeText[(int)(realRaceDist / 100) - 1]).ToString(),
+                            gameData.worldRecordTimeText[(int)(realRaceDist / 100) - 1],
                             new Vector2(900, 150), Color.Black);
                     }
 
                     if (isHurdleRace == true)
                     {
                         spriteBatch.DrawString(fontSmall, "WR - " +
-                            (gameData.worldRecordTimeText[(int)((realRaceDist - 10) / 100) + 14]).ToString(),
+                            gameData.worldRecordTimeText[(int)((realRaceDist - 10) / 100) + 14],
                             new Vector2(900, 150), Color.Black);
                     }
 
@@ -2789,21 +2789,21 @@ namespace CutandRun
 
                     // The results list always reads four entries. Finishers, "Retired" and "DNF"
                     // entries fill them.
-                    spriteBatch.DrawString(fontSmall, (finishingOrderName[0] as string),
+                    spriteBatch.DrawString(fontSmall, finishingOrderName[0],
                         new Vector2(namePosX, listPosOneY), Color.White);
-                    spriteBatch.DrawString(fontSmall, (finishingOrderTimeText[0] as string),
+                    spriteBatch.DrawString(fontSmall, finishingOrderTimeText[0],
                         new Vector2(timePosX, listPosOneY), Color.White);
-                    spriteBatch.DrawString(fontSmall, (finishingOrderName[1] as string),
+                    spriteBatch.DrawString(fontSmall, finishingOrderName[1],
                         new Vector2(namePosX, listPosTwoY), Color.White);
-                    spriteBatch.DrawString(fontSmall, (finishingOrderTimeText[1] as string),
+                    spriteBatch.DrawString(fontSmall, finishingOrderTimeText[1],
                         new Vector2(timePosX, listPosTwoY), Color.White);
-                    spriteBatch.DrawString(fontSmall, (finishingOrderName[2] as string),
+                    spriteBatch.DrawString(fontSmall, finishingOrderName[2],
                         new Vector2(namePosX, listPosThreeY), Color.White);
-                    spriteBatch.DrawString(fontSmall, (finishingOrderTimeText[2] as string),
+                    spriteBatch.DrawString(fontSmall, finishingOrderTimeText[2],
                         new Vector2(timePosX, listPosThreeY), Color.White);
-                    spriteBatch.DrawString(fontSmall, (finishingOrderName[3] as string),
+                    spriteBatch.DrawString(fontSmall, finishingOrderName[3],
                         new Vector2(namePosX, listPosFourY), Color.White);
-                    spriteBatch.DrawString(fontSmall, (finishingOrderTimeText[3] as string),
+                    spriteBatch.DrawString(fontSmall, finishingOrderTimeText[3],
                         new Vector2(timePosX, listPosFourY), Color.White);
 
                     spriteBatch.End();
@@ -3009,7 +3009,7 @@ namespace CutandRun
                         Vector2[] position = new Vector2[4];
                         for (int i = 0; i < 4; i++)
                         {
-                            name[i] = (competitorNames[i] as string).ToString();
+                            name[i] = competitorNames[i];
                             nameSize[i] = font.MeasureString(name[i]);
                             position[i] =
                                 new Vector2(265 + (255 * i), 585) - nameSize[i] / 8;
@@ -3025,7 +3025,7 @@ namespace CutandRun
                         Vector2[] position = new Vector2[4];
                         for (int i = 0; i < 1; i++)
                         {
-                            name[i] = (competitorNames[i] as string).ToString();
+                            name[i] = competitorNames[i];
                             nameSize[i] = font.MeasureString(name[i]);
                             position[i] =
                                 new Vector2(265 + (255 * i), 585) - nameSize[i] / 8;
@@ -3090,18 +3090,18 @@ namespace CutandRun
                     // column: hurdle records 15-29 on the same rows.
                     for (int i = 0; i < 15; i++)
                     {
-                        spriteBatch.DrawString(fonthudlarge, (gameData.worldRecordName[i] as string),
+                        spriteBatch.DrawString(fonthudlarge, gameData.worldRecordName[i],
                             new Vector2(listPosX, listPosY + (i * listSpace)), Color.Black);
-                        spriteBatch.DrawString(fonthudlarge, (gameData.worldRecordTimeText[i] as string),
+                        spriteBatch.DrawString(fonthudlarge, gameData.worldRecordTimeText[i],
                             new Vector2(listPosX + 300, listPosY + (i * listSpace)), Color.Black);
-                        spriteBatch.DrawString(fonthudlarge, ((int)(i + 1) * 100)  + "m",
+                        spriteBatch.DrawString(fonthudlarge, (i + 1) * 100 + "m",
                             new Vector2(listPosX - 100, listPosY + i * listSpace), Color.Black);
                     }
                     for (int i = 15; i < 30; i++)
                     {
-                        spriteBatch.DrawString(fonthudlarge, (gameData.worldRecordName[i] as string),
+                        spriteBatch.DrawString(fonthudlarge, gameData.worldRecordName[i],
                             new Vector2(listTimeX, listPosY + ((i - 15) * listSpace)), Color.Black);
-                        spriteBatch.DrawString(fonthudlarge, (gameData.worldRecordTimeText[i] as string),
+                        spriteBatch.DrawString(fonthudlarge, gameData.worldRecordTimeText[i],
                             new Vector2(listTimeX + 300, listPosY + ((i - 15) * listSpace)), Color.Black);
                     }
                     spriteBatch.End();
