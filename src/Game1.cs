@@ -1320,11 +1320,11 @@ namespace CutandRun
                                     runspeed[i] += .1f;
                                     aitapmeter[i] = 0;
                                 }
-                                // A runner past the line keeps at least jogging pace, 2.5, so its
+                                // A runner past the line keeps at least jogging pace, jog, so its
                                 // avatar keeps moving after finishing.
-                                if (dist[i] >= RaceDist && runspeed[i] <= 2.5)
+                                if (dist[i] >= RaceDist && runspeed[i] <= jog)
                                 {
-                                    runspeed[i] = 2.5f;
+                                    runspeed[i] = jog;
                                 }
                             }
 
@@ -1333,10 +1333,10 @@ namespace CutandRun
                         // Initialises the position of the fixed hurdles in a 5m space, //
                         // as well as each runner's lane positions.                     //
                         //////////////////////////////////////////////////////////////////
-                        hurdle1[0].position.Z = 0f;
+                        hurdle1[0].position.Z = lane2;
                         // Hurdle Z positions match the lanes the avatars are drawn in. Slot 0 runs
-                        // at Z 0, slot 1 in lane1, slot 2 in lane3 and slot 3 in lane4.
-                        hurdle2[0].position.Z = 0f;
+                        // in lane2, slot 1 in lane1, slot 2 in lane3 and slot 3 in lane4.
+                        hurdle2[0].position.Z = lane2;
                         hurdle1[1].position.Z = lane1;
                         hurdle2[1].position.Z = lane1;
                         hurdle1[2].position.Z = lane3;
@@ -1347,10 +1347,10 @@ namespace CutandRun
                         for (int i = 0; i < 4; i++)
                         {
                             //If race has not started, move hurdles position into a 5m space
-                            if (leaderDist < 1f)
+                            if (leaderDist < scrollStartDist)
                             {
-                                hurdle1[i].position.X = 5f;
-                                hurdle2[i].position.X = 10f;
+                                hurdle1[i].position.X = hurdleSpacing;
+                                hurdle2[i].position.X = hurdleSpacing * 2;
                             }
 
                             //Fixed hurdles with the leading runner at the center(distance)
@@ -1375,13 +1375,13 @@ namespace CutandRun
                                 // is stood back up and its hit flag cleared for the next pass.
                                 if (hurdle1[i].position.X <= -5f)
                                 {
-                                    hurdleLoop[0] += 10f;
+                                    hurdleLoop[0] += hurdleSpacing * 2;
                                     hurdle1[i].rotation.X = 0;
                                     hurdle1Hit[i] = false;
                                 }
                                 if (hurdle2[i].position.X <= -5f)
                                 {
-                                    hurdleLoop[1] += 10f;
+                                    hurdleLoop[1] += hurdleSpacing * 2;
                                     hurdle2[i].rotation.X = 0;
                                     hurdle2Hit[i] = false;
                                 }
@@ -2536,12 +2536,12 @@ namespace CutandRun
 
                     if (avatarRenderer != null)
                     {
-                        // Slot 0 runs at Z 0 and the others in lane1, lane3 and lane4. Jump height
+                        // Slot 0 runs in lane2 and the others in lane1, lane3 and lane4. Jump height
                         // lifts the avatar on Y.
                         avatarRenderer[0].World =
                             Matrix.CreateRotationY(MathHelper.ToRadians(270f))
                             * Matrix.CreateScale(.6f)
-                            * Matrix.CreateTranslation(0f + runnerPosition[0], 0f + hurdleJumpHeight[0], 0f);
+                            * Matrix.CreateTranslation(runnerPosition[0], hurdleJumpHeight[0], lane2);
 
                         avatarRenderer[0].View = cameraRaceViewMatrix;
                         avatarRenderer[0].Projection = cameraProjectionMatrix;
@@ -2552,7 +2552,7 @@ namespace CutandRun
                         avatarRenderer[1].World =
                             Matrix.CreateRotationY(MathHelper.ToRadians(270))
                             * Matrix.CreateScale(.6f)
-                            * Matrix.CreateTranslation(0f + runnerPosition[1], hurdleJumpHeight[1], lane1);
+                            * Matrix.CreateTranslation(runnerPosition[1], hurdleJumpHeight[1], lane1);
 
                         avatarRenderer[1].View = cameraRaceViewMatrix;
                         avatarRenderer[1].Projection = cameraProjectionMatrix;
@@ -2564,7 +2564,7 @@ namespace CutandRun
                         avatarRenderer[2].World =
                             Matrix.CreateRotationY(MathHelper.ToRadians(270))
                             * Matrix.CreateScale(.6f)
-                            * Matrix.CreateTranslation(0f + runnerPosition[2], 0f + hurdleJumpHeight[2], lane3);
+                            * Matrix.CreateTranslation(runnerPosition[2], hurdleJumpHeight[2], lane3);
 
                         avatarRenderer[2].View = cameraRaceViewMatrix;
                         avatarRenderer[2].Projection = cameraProjectionMatrix;
@@ -2576,7 +2576,7 @@ namespace CutandRun
                         avatarRenderer[3].World =
                             Matrix.CreateRotationY(MathHelper.ToRadians(270))
                             * Matrix.CreateScale(.6f)
-                            * Matrix.CreateTranslation(0f + runnerPosition[3], 0f + hurdleJumpHeight[3], lane4);
+                            * Matrix.CreateTranslation(runnerPosition[3], hurdleJumpHeight[3], lane4);
 
                         avatarRenderer[3].View = cameraRaceViewMatrix;
                         avatarRenderer[3].Projection = cameraProjectionMatrix;
