@@ -2815,7 +2815,7 @@ namespace CutandRun
                         avatarRendererPodium[0].World =
                            Matrix.CreateRotationY(MathHelper.ToRadians(180)) 
                             * Matrix.CreateScale(.6f)
-                            * Matrix.CreateTranslation(lane4, lane4, 0f);
+                            * Matrix.CreateTranslation(.75f, .75f, 0f);
 
                         avatarRendererPodium[0].View = cameraViewMatrix;
                         avatarRendererPodium[0].Projection = cameraProjectionMatrix;
@@ -2971,7 +2971,7 @@ namespace CutandRun
                             avatarRenderer[i].World =
                                 Matrix.CreateRotationY(MathHelper.ToRadians(195))
                                 * Matrix.CreateScale(1f)
-                                * Matrix.CreateTranslation((-.48f + .31f * i) + (hurdleGravity * i * i), 1.4f - avatarDescription[i].Height,
+                                * Matrix.CreateTranslation((-.48f + .31f * i) + (.04f * i * i), 1.4f - avatarDescription[i].Height,
                                     0f - .5f * i);
 
                             avatarRenderer[i].View = cameraViewMatrix;
