@@ -882,8 +882,6 @@ namespace CutandRun
             #region Controller Load and Animations
             LoadUserAvatar(gameTime);
 
-            TimeSpan[] timedRunner = new TimeSpan[4];
-
             avatarClap.Update(gameTime.ElapsedGameTime, true);
             avatarCelebrate.Update(gameTime.ElapsedGameTime, true);
             avatarStand.Update(gameTime.ElapsedGameTime, true);
@@ -893,9 +891,7 @@ namespace CutandRun
                 {
                     // The run animation advances by runspeed * 5 ms per frame, so legs move faster
                     // as the runner speeds up and freeze at speed zero.
-                    timedRunner[i] = TimeSpan.FromMilliseconds(runspeed[i] * 5);
-
-                    customAnimationsRun[i].Update(timedRunner[i], true);
+                    customAnimationsRun[i].Update(TimeSpan.FromMilliseconds(runspeed[i] * 5), true);
                     customAnimationsPose[i].Update(TimeSpan.FromMilliseconds(10), true);
                 }
             }
