@@ -1153,24 +1153,24 @@ namespace CutandRun
                         }
 
                         Vector2 direction = new Vector2(-1, 0);
-                        Vector2 splat = new Vector2(50, 0);
+                        Vector2 scrollScale = new Vector2(50, 0);
 
                         //Scroll allows the background and finish line to move if the leading runner is between a distance.
                         if (leaderDist >= scrollStartDist &&
                             leaderDist <= RaceDist)
                         {
-                            mBackgroundOne.position += direction * leaderRunspeed * splat
+                            mBackgroundOne.position += direction * leaderRunspeed * scrollScale
                                  * (float)gameTime.ElapsedGameTime.TotalSeconds;
-                            mBackgroundTwo.position += direction * leaderRunspeed * splat
+                            mBackgroundTwo.position += direction * leaderRunspeed * scrollScale
                                 * (float)gameTime.ElapsedGameTime.TotalSeconds;
-                            mBackgroundThree.position += direction * leaderRunspeed * splat
+                            mBackgroundThree.position += direction * leaderRunspeed * scrollScale
                                 * (float)gameTime.ElapsedGameTime.TotalSeconds;
                         }
                         //End of race fixed background display
                         if (leaderDist >= RaceDist - 3.6f &&
                             leaderDist <= RaceDist)
                         {
-                            sprintfinish.position += direction * leaderRunspeed * splat * 8
+                            sprintfinish.position += direction * leaderRunspeed * scrollScale * 8
                                 * (float)gameTime.ElapsedGameTime.TotalSeconds;
                         }
                         #endregion
