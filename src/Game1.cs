@@ -832,7 +832,7 @@ namespace CutandRun
             for (int i = 0; i < 4; i++)
             {
                 //Reads gamePad input from player index
-                gamePadState[i] = GamePad.GetState((LogicalGamer.GetPlayerIndex((LogicalGamerIndex)i)));
+                gamePadState[i] = GamePad.GetState(LogicalGamer.GetPlayerIndex((LogicalGamerIndex)i));
                 // Join input is read by physical pad index so that unassigned controllers can
                 // press A to join.
                 gamePadStateJoin[i] = GamePad.GetState((PlayerIndex)i);
@@ -844,9 +844,9 @@ namespace CutandRun
             {
                 // Names follow the pad's signed-in profile every frame. Unsigned slots fall back
                 // to "Player n".
-                if (Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex((LogicalGamerIndex)j))] != null)
+                if (Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex((LogicalGamerIndex)j)] != null)
                 {
-                    competitorNames[j] = Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex((LogicalGamerIndex)j))].Gamertag;
+                    competitorNames[j] = Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex((LogicalGamerIndex)j)].Gamertag;
                 }
                 else
                 {
@@ -1040,9 +1040,9 @@ namespace CutandRun
                             {
                                 // The purchase offer needs a profile signed in to Live on player
                                 // one's pad. Otherwise the sign-in panel for one profile is shown.
-                                if (Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One))] != null)
+                                if (Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One)] != null)
                                 {
-                                    if (Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One))].IsSignedInToLive)
+                                    if (Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One)].IsSignedInToLive)
                                     {
                                         Guide.ShowMarketplace(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.One));
                                     }
@@ -1881,10 +1881,10 @@ namespace CutandRun
                                     // later in this loop.
                                     previousGamePadStateJoin[i] = gamePadStateJoin[i];
 
-                                    if (Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.Two))] != null)
+                                    if (Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex(LogicalGamerIndex.Two)] != null)
                                     {
                                         avatarDescription[1] =
-                                            Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.Two))].Avatar;
+                                            Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex(LogicalGamerIndex.Two)].Avatar;
                                         // An invalid profile avatar falls back to a random one, so
                                         // each slot always has a renderer to draw.
                                         if (avatarDescription[1].IsValid == false)
@@ -1918,10 +1918,10 @@ namespace CutandRun
                                         previousGamePadStateJoin[i] = gamePadStateJoin[i];
 
 
-                                        if (Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.Three))] != null)
+                                        if (Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex(LogicalGamerIndex.Three)] != null)
                                         {
                                             avatarDescription[2] =
-                                                Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.Three))].Avatar;
+                                                Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex(LogicalGamerIndex.Three)].Avatar;
                                             if (avatarDescription[2].IsValid == false)
                                             {
                                                 avatarDescription[2] = AvatarDescription.CreateRandom();
@@ -1966,10 +1966,10 @@ namespace CutandRun
                                                     previousGamePadStateJoin[i] = gamePadStateJoin[i];
 
 
-                                                    if (Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.Four))] != null)
+                                                    if (Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex(LogicalGamerIndex.Four)] != null)
                                                     {
                                                         avatarDescription[3] =
-                                                            Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex(LogicalGamerIndex.Four))].Avatar;
+                                                            Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex(LogicalGamerIndex.Four)].Avatar;
                                                         if (avatarDescription[3].IsValid == false)
                                                         {
                                                             avatarDescription[3] = AvatarDescription.CreateRandom();
@@ -2020,10 +2020,10 @@ namespace CutandRun
                         if (gamePadState[0].Buttons.Back == ButtonState.Pressed &&
                             previousGamePadState[0].Buttons.Back == ButtonState.Released)
                         {
-                            if (Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex((LogicalGamerIndex)i))] != null)
+                            if (Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex((LogicalGamerIndex)i)] != null)
                             {
                                 avatarDescription[i] =
-                                    Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex((LogicalGamerIndex)i))].Avatar;
+                                    Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex((LogicalGamerIndex)i)].Avatar;
                                 if (avatarDescription[i].IsValid == false)
                                 {
                                     avatarDescription[i] = AvatarDescription.CreateRandom();
@@ -2050,7 +2050,7 @@ namespace CutandRun
 
                         // Any physical pad pressing Start becomes logical player one, and its
                         // profile avatar is loaded.
-                        if (GamePad.GetState(((PlayerIndex)i)).Buttons.Start == ButtonState.Pressed)
+                        if (GamePad.GetState((PlayerIndex)i).Buttons.Start == ButtonState.Pressed)
                         {
                             if (gameTime.TotalGameTime.TotalSeconds > 1)
                             {
@@ -2066,10 +2066,10 @@ namespace CutandRun
                                 for (int j = 0; j < numPlayer; j++)
                                 {
 
-                                    if (Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex((LogicalGamerIndex)j))] != null)
+                                    if (Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex((LogicalGamerIndex)j)] != null)
                                     {
                                         avatarDescription[j] =
-                                            Gamer.SignedInGamers[(LogicalGamer.GetPlayerIndex((LogicalGamerIndex)j))].Avatar;
+                                            Gamer.SignedInGamers[LogicalGamer.GetPlayerIndex((LogicalGamerIndex)j)].Avatar;
                                         if (avatarDescription[j].IsValid == false)
                                         {
                                             avatarDescription[j] = AvatarDescription.CreateRandom();
